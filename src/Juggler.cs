@@ -330,7 +330,7 @@ public class Juggler : MonoBehaviour, PopupDialog.Listener, TouchInput.Listener,
 				StartCoroutine(showPanel(infoPanel));
 			}
 		}
-		else if (gameState == GameManager.GameState.CHALLENGE) // mode 0
+		else if (gameState == GameManager.GameState.END_GAME) // mode 0
 		{
 			playButton.SetActive(true);
 			achievement = game.getAchievement();
@@ -943,7 +943,7 @@ public class Juggler : MonoBehaviour, PopupDialog.Listener, TouchInput.Listener,
 				{
 					resultString.Append(translate(Language.Strings.SO_CLOSE));
 				}
-				if (gameState == GameManager.GameState.CHALLENGE)
+				if (gameState == GameManager.GameState.END_GAME)
 				{
 					// Show current streak
 					resultString.Append(translate(Language.Strings.CURRENT_STREAK)).Append(game.getStreak()).Append(" (").Append(game.getMaxStreak()).Append(')');
