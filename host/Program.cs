@@ -42,84 +42,89 @@ public class Program {
         }
         string name = words.Length > 1 ? words[1] : "";
         var result = new List<string>();
-        switch (words[0]) {
-            case "click": {
-                var button = find<Button>(name);
-                if (button == null || !button.interactable) return notOnScreen(name);
-                button.onClick.Invoke();
-                break;
-            }
-            case "toggle": {
-                var toggle = find<Toggle>(name);
-                if (toggle == null) return notOnScreen(name);
-                toggle.isOn = !toggle.isOn;
-                break;
-            }
-            case "slide": {
-                var slider = find<Slider>(name);
-                if (slider == null || !slider.interactable) return notOnScreen(name);
-                slider.value = number(words, 2);
-                break;
-            }
-            case "select": {
-                var dropdown = find<Dropdown>(name);
-                if (dropdown == null) return notOnScreen(name);
-                dropdown.value = (int)number(words, 2);
-                break;
-            }
-            case "type": {
-                var input = find<InputField>(name);
-                if (input == null) return notOnScreen(name);
-                input.text = string.Join(" ", words, 2, words.Length - 2);
-                input.onEndEdit.Invoke(input.text);
-                break;
-            }
-            case "key":
-                Input.setKey(key(name), true);
-                SceneRunner.frame();
-                Input.setKey(key(name), false);
-                break;
-            case "hold":
-                Input.setKey(key(name), true);
-                break;
-            case "release":
-                Input.setKey(key(name), false);
-                break;
-            case "tap":
-                Input.setMouse(true, new Vector3(number(words, 1), number(words, 2), 0));
-                SceneRunner.frame();
-                Input.setMouse(false, new Vector3(number(words, 1), number(words, 2), 0));
-                break;
-            case "drag": {
-                Vector3 from = new Vector3(number(words, 1), number(words, 2), 0);
-                Vector3 to = new Vector3(number(words, 3), number(words, 4), 0);
-                for (int i = 0; i <= 10; i++) {
-                    Input.setMouse(true, Vector3.Lerp(from, to, i / 10f));
-                    SceneRunner.frame();
+        try {
+            switch (words[0]) {
+                case "click": {
+                    var button = find<Button>(name);
+                    if (button == null || !button.interactable) return notOnScreen(name);
+                    button.onClick.Invoke();
+                    break;
                 }
-                Input.setMouse(false, to);
-                break;
-            }
-            case "tilt":
-                Input.setAcceleration(new Vector3(number(words, 1), 0, 0));
-                break;
-            case "wait":
-                for (int i = (int)Math.Round(number(words, 1) * 60); i > 1; i--) {
-                    SceneRunner.frame();
+                case "toggle": {
+                    var toggle = find<Toggle>(name);
+                    if (toggle == null) return notOnScreen(name);
+                    toggle.isOn = !toggle.isOn;
+                    break;
                 }
-                break;
-            case "pause":
-                SceneRunner.pause(true);
-                break;
-            case "resume":
-                SceneRunner.pause(false);
-                break;
-            case "look":
-                SceneRunner.frame();
-                return output(true);
-            default:
-                result.Add("unknown command: " + words[0]);
-                return result;
+                case "slide": {
+                    var slider = find<Slider>(name);
+                    if (slider == null || !slider.interactable) return notOnScreen(name);
+                    slider.value = number(words, 2);
+                    break;
+                }
+                case "select": {
+                    var dropdown = find<Dropdown>(name);
+                    if (dropdown == null) return notOnScreen(name);
+                    dropdown.value = (int)number(words, 2);
+                    break;
+                }
+                case "type": {
+                    var input = find<InputField>(name);
+                    if (input == null) return notOnScreen(name);
+                    input.text = string.Join(" ", words, 2, words.Length - 2);
+                    input.onEndEdit.Invoke(input.text);
+                    break;
+                }
+                case "key":
+                    Input.setKey(key(name), true);
+                    SceneRunner.frame();
+                    Input.setKey(key(name), false);
+                    break;
+                case "hold":
+                    Input.setKey(key(name), true);
+                    break;
+                case "release":
+                    Input.setKey(key(name), false);
+                    break;
+                case "tap":
+                    Input.setMouse(true, new Vector3(number(words, 1), number(words, 2), 0));
+                    SceneRunner.frame();
+                    Input.setMouse(false, new Vector3(number(words, 1), number(words, 2), 0));
+                    break;
+                case "drag": {
+                    Vector3 from = new Vector3(number(words, 1), number(words, 2), 0);
+                    Vector3 to = new Vector3(number(words, 3), number(words, 4), 0);
+                    for (int i = 0; i <= 10; i++) {
+                        Input.setMouse(true, Vector3.Lerp(from, to, i / 10f));
+                        SceneRunner.frame();
+                    }
+                    Input.setMouse(false, to);
+                    break;
+                }
+                case "tilt":
+                    Input.setAcceleration(new Vector3(number(words, 1), 0, 0));
+                    break;
+                case "wait":
+                    for (int i = (int)Math.Round(number(words, 1) * 60); i > 1; i--) {
+                        SceneRunner.frame();
+                    }
+                    break;
+                case "pause":
+                    SceneRunner.pause(true);
+                    break;
+                case "resume":
+                    SceneRunner.pause(false);
+                    break;
+                case "look":
+                    SceneRunner.frame();
+                    return output(true);
+                default:
+                    result.Add("unknown command: " + words[0]);
+                    return result;
+            }
+        } catch (Exception e) {
+            // As Unity's event system does, an exception in a handler is logged and the game goes on.
+            Debug.LogException(e);
         }
         SceneRunner.frame();
         return output(false);

@@ -9,6 +9,8 @@ namespace UnityEngine {
 		static HashSet<long> contacts = new HashSet<long>();
 		static int stepNo;
 
+		internal static void reset() { triggers.Clear(); contacts.Clear(); }
+
 		static long key(Collider a, Collider b) { return ((long)a.id << 32) | (uint)b.id; }
 
 		// One physics step: move bodies, stop them at static colliders (OnCollisionEnter), then trigger enter/exit.

@@ -26,9 +26,21 @@ namespace UnityEngine {
 			Input.reset();
 			Random.reset();
 			RenderSettings.ambientLight = new Color(0.2f, 0.2f, 0.2f);
+			Physics.reset();
+			reloadStatics(build.Method.DeclaringType.Assembly);
 			dormant = 1;
 			try { build(); } finally { dormant = 0; }
 			foreach (var c in components.ToArray()) if (c is MonoBehaviour b) sync(b);
+		}
+
+		// Like Unity's domain reload on entering play mode: the game's static fields start afresh.
+		static void reloadStatics(Assembly game) {
+			foreach (var t in game.GetTypes()) {
+				if (t.IsGenericTypeDefinition) continue;
+				foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+					if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+				t.TypeInitializer?.Invoke(null, null);
+			}
 		}
 
 		public static void frame() {
