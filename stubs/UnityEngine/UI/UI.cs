@@ -23,7 +23,7 @@ namespace UnityEngine.UI {
 		public class ToggleEvent : UnityEvent<bool> { }
 		public ToggleEvent onValueChanged { get; set; } = new ToggleEvent();
 		bool m_IsOn = true;
-		public bool isOn {
+		public new bool isOn {
 			get { return m_IsOn; }
 			set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); }
 		}
