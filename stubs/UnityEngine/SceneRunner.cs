@@ -33,14 +33,25 @@ namespace UnityEngine {
 			foreach (var c in components.ToArray()) if (c is MonoBehaviour b) sync(b);
 		}
 
-		// Like Unity's domain reload on entering play mode: the game's static fields start afresh.
+		// Like Unity's domain reload on entering play mode: the game's static fields start afresh, with the values
+		// their initializers gave them before the first scene.
+		static Dictionary<FieldInfo, object> initialStatics;
 		static void reloadStatics(Assembly game) {
-			foreach (var t in game.GetTypes()) {
-				if (t.IsGenericTypeDefinition) continue;
-				foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-					if (!f.IsLiteral && !f.IsInitOnly) f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-				t.TypeInitializer?.Invoke(null, null);
+			if (initialStatics == null) {
+				initialStatics = new Dictionary<FieldInfo, object>();
+				foreach (var t in game.GetTypes()) {
+					if (t.IsGenericTypeDefinition) continue;
+					RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+					foreach (var f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+						if (!f.IsLiteral && !f.IsInitOnly) initialStatics[f] = fresh(f.GetValue(null));
+				}
+				return;
 			}
+			foreach (var p in initialStatics) p.Key.SetValue(null, fresh(p.Value));
+		}
+
+		static object fresh(object v) {
+			return v is Array a ? a.Clone() : v is ICollection ? Activator.CreateInstance(v.GetType(), v) : v;
 		}
 
 		public static void frame() {
