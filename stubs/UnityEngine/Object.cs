@@ -98,8 +98,10 @@ namespace UnityEngine {
 			return all.Length > 0 ? all[0] : default(T);
 		}
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) {
+			// The object searched from always counts, active or not; its children only while active.
 			var list = new List<T>();
-			collect(list, includeInactive);
+			foreach (var c in components) if (!c.destroyed && c is T t) list.Add(t);
+			foreach (var child in transform.children) child.gameObject.collect(list, includeInactive);
 			return list.ToArray();
 		}
 		void collect<T>(List<T> list, bool includeInactive) {
