@@ -942,7 +942,7 @@ public class GameManager : MonoBehaviour {
             
             Storage.isConsistent(gameData);
             int l = gameData.l;
-            if (l > 1000) {
+            if (l >= 1000) {
                 setLevel(l / 1000);
                 currentAchievementIndex = l % 1000;
             } else {
