@@ -28,7 +28,7 @@ namespace GooglePlayGames
 
 		public static PlayGamesPlatform Activate()
 		{
-			Social.Active = Instance;
+			Social.Active = instance = new PlayGamesPlatform();	// each start: signed out, nothing kept
 			Debug.Log("Social: Google Play Games stand-in active");
 			return Instance;
 		}

@@ -27,6 +27,7 @@ namespace UnityEngine {
 			Random.reset();
 			RenderSettings.ambientLight = new Color(0.2f, 0.2f, 0.2f);
 			Physics.reset();
+			Social.Active = null;	// a restart: no one signed in, no platform activated
 			reloadStatics(build.Method.DeclaringType.Assembly);
 			dormant = 1;
 			try { build(); } finally { dormant = 0; }
