@@ -592,7 +592,7 @@ public class GameManager : MonoBehaviour {
         patternUI.SetActive(false);
         patternSelect.stopPattern();
         if (backToChallenge) {
-            commonStart(GameState.LEVEL, backToChallenge);
+            commonStart(level < numberOfLevels ? GameState.LEVEL : GameState.END_GAME, backToChallenge);
         } else {
             exitGame();
         }
