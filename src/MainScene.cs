@@ -237,7 +237,7 @@ public static class MainScene
 		var itemsUI = make("ItemChoice", hud, false);
 		button("PrevProp", itemsUI.transform, items.previous);
 		button("NextProp", itemsUI.transform, items.next);
-		game.livesUI = text("Lives", hud, "x 4").gameObject;	// setLives finds the text while hidden
+		game.livesUI = text("Lives", game.circus.transform, "x 4").gameObject;	// on the circus stage: hidden with it at the menu; setLives finds the text while hidden
 		game.livesUI.SetActive(false);
 		var info = dialog("Info", hud, false);
 		info.helpButton = button("Help", info.transform, () => game.showPatterns(info.gameObject));
