@@ -126,7 +126,11 @@ public class Program {
             // As Unity's event system does, an exception in a handler is logged and the game goes on.
             Debug.LogException(e);
         }
-        SceneRunner.frame();
+        // A control's answer is shown once the screen has settled (popups take a few frames to appear).
+        int frames = "click toggle slide select type".Contains(words[0]) ? 5 : 1;
+        for (int i = 0; i < frames; i++) {
+            SceneRunner.frame();
+        }
         return output(false);
     }
 
