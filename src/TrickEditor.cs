@@ -225,6 +225,11 @@ public class TrickEditor : MonoBehaviour, CharacterOption.Listener {
         return -1;
     }
 
+    //Configs store throw ids; the dropdowns list the defaults (ids 0-2), then the custom throws
+    private int indexOfId(int id) {
+        return throwDB.ContainsKey(id) ? customThrows.IndexOf(throwDB[id]) + 3 : id;
+    }
+
     public void resetConfig() {
         selectedConfig.initTransforms(true);
     }
@@ -473,9 +478,9 @@ public class TrickEditor : MonoBehaviour, CharacterOption.Listener {
         }
         selectedConfig.name = confData.name;
         selectedConfig.initTransforms(true);
-        throwTop.value = confData.topId;
-        throwCenter.value = confData.centerId;
-        throwBottom.value = confData.bottomId;
+        throwTop.value = indexOfId(confData.topId);
+        throwCenter.value = indexOfId(confData.centerId);
+        throwBottom.value = indexOfId(confData.bottomId);
         updateConfigList();
         onThrowChanged(throwTop);
         onThrowChanged(throwCenter);
@@ -522,7 +527,7 @@ public class TrickEditor : MonoBehaviour, CharacterOption.Listener {
             custom = throwDB[throwData.id];
         }
         else {
-            throwId++;
+            throwId = Mathf.Max(throwId, throwData.id + 1);
             custom = Instantiate(customTemplate, customContainer);
         }
         var idleTrf = custom.Find("Idle").GetComponent<DynamicRotation>();
