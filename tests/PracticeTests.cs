@@ -1,0 +1,84 @@
+using System.Text;
+using System.Text.RegularExpressions;
+using Xunit;
+
+public class PracticeTests {
+    /// <summary>Throws with key a, then key b, n times, wait seconds after each.</summary>
+    internal static string pairs(Session s, int n, string a, string b, double wait) {
+        var output = new StringBuilder();
+        for (int i = 0; i < n; i++) {
+            output.Append(s.run("key " + a, "wait " + wait, "key " + b, "wait " + wait)).Append('\n');
+        }
+        return output.ToString();
+    }
+
+    [Fact]
+    public void practiceJugglesUntilADropAndReportsTheScore() {
+        var s = new Session();
+        s.start();
+        s.run("click Practice", "click More", "click NextItem", "slide Height 2.5", "click Play", "wait 0.5");
+        string screen = pairs(s, 8, "J", "D", 0.4) + s.run("wait 4");
+        var catches = Regex.Match(screen, "\"Catches: (\\d+)\"");
+        Assert.True(catches.Success && int.Parse(catches.Groups[1].Value) >= 10, screen);
+        Assert.Contains("[Restart]", screen);
+        Assert.Contains("score " + catches.Groups[1].Value + " reported", screen);
+    }
+
+    [Fact]
+    public void scoreIsReportedOnlyAtFullSpeedWithThreeItemsOrMore() {
+        var s = new Session();
+        s.start();
+        s.run("click Practice", "click More", "slide Speed 0.5", "click Play", "wait 0.5");
+        string slow = pairs(s, 4, "J", "D", 0.66) + s.run("wait 6");
+        Assert.Matches("\"Catches: [1-9]", slow);
+        Assert.DoesNotContain("reported", slow);
+        // Restart with another number starts a new game with it; the throw buttons throw as J and D do.
+        s.run("slide Speed 1", "click Less", "click Restart", "wait 0.5");
+        string two = s.run("click LeftCross", "wait 0.33", "click RightCross", "wait 0.2");
+        Assert.Contains("\"Cascade Skip\"", two);
+        two += s.run("wait 3");
+        Assert.Contains("\"Catches: 2\"", two);
+        Assert.DoesNotContain("reported", two);
+    }
+
+    [Fact]
+    public void anEmptyHandThrowsNothingAndRestartWaitsForTheEnd() {
+        var s = new Session();
+        s.start();
+        s.run("click Practice", "click Less", "click Play", "wait 0.5");
+        Assert.DoesNotContain("sound: Throw", s.run("key D", "wait 0.5"));
+        Assert.Contains("sound: Throw", s.run("key J", "wait 0.2"));
+        Assert.Contains("no Restart on screen", s.run("click Restart"));
+    }
+
+    [Fact]
+    public void balancingOnTheBallEndsWhenTheJugglerFalls() {
+        var s = new Session();
+        s.start();
+        s.run("click Practice", "click More", "toggle Balance", "click Play", "wait 0.5");
+        string screen = pairs(s, 2, "J", "D", 0.33) + s.run("hold W", "wait 3", "release W");
+        Assert.Contains("sound: Oh", screen);
+        Assert.Contains("sound: Fall", screen);
+        Assert.Matches("\"Catches: [1-9]", screen);
+        Assert.Contains("[Restart]", screen);
+    }
+
+    [Fact]
+    public void tiltingBackInTimeKeepsTheBalance() {
+        var s = new Session();
+        s.start();
+        s.run("click Practice", "click More", "toggle Balance", "click Play", "wait 0.5");
+        // W leans the ball one way, I the other: W, twice as long I, W again bring it back upright.
+        string screen = s.run("hold W", "wait 0.18", "release W", "hold I", "wait 0.36", "release I",
+            "hold W", "wait 0.18", "release W", "wait 1");
+        Assert.DoesNotContain("sound: Oh", screen);
+        Assert.True(GameManager.getJuggler().isJuggling());
+        screen = s.run("hold I", "wait 2", "release I");
+        Assert.Contains("sound: Oh", screen);
+        Assert.Contains("[Restart]", screen);
+        // Without the ball W tilts nothing.
+        s.run("toggle Balance", "click Restart", "wait 0.5");
+        Assert.DoesNotContain("sound: Oh", s.run("hold W", "wait 2", "release W"));
+        Assert.True(GameManager.getJuggler().isJuggling());
+    }
+}
