@@ -1481,7 +1481,7 @@ public class Juggler : MonoBehaviour, PopupDialog.Listener, TouchInput.Listener,
 		// While a club is balanced it is left out, so the trick handler is given one fewer juggled
 		// item.
 		int jugglingObjects = lookAtClub ? numberOfObjects - 1 : numberOfObjects;
-		GameManager.trickHandler.evaluateTrick(jugglingObjects, left, type, minCatches, leftHand.getFlats());
+		GameManager.trickHandler.evaluateTrick(jugglingObjects, left, type, minCatches, (left ? leftHand : rightHand).getFlats());
 	}
 
 	private IEnumerator setInAir()

@@ -46,6 +46,10 @@ public class TrickTests {
         s.run("click Flats", "key J", "wait 0.33", "key D", "wait 0.33", "click Flats", "key J", "wait 0.33");
         Assert.Equal(flats, throws(Flats));
         // Tilting drops the chin's club and ends the game; a swipe to the side balances too.
+        // Each hand's own flat throw counts, the first one after the toggle too.
+        s.run("wait 3", "click Flats", "click Restart", "wait 0.5", "key J", "wait 0.26", "click Flats", "key D", "wait 0.33", "key J", "wait 0.33");
+        Assert.Equal(2, throws(Flats));
+        s.run("wait 3", "click Restart", "wait 0.5", "key E", "wait 0.5");
         Assert.Contains("[Restart]", s.run("hold W", "wait 2", "release W"));
         s.run("click Restart", "wait 0.5", "tap 640 400", "key D", "wait 0.1");
         Assert.Contains("\"Balance\"", s.run("drag 800 400 500 400", "wait 0.2"));
