@@ -38,7 +38,6 @@ namespace UnityEngine.Purchasing
 		public ProductDefinition definition { get; internal set; }
 		public bool availableToPurchase { get { return true; } }
 		public string receipt { get; internal set; }
-		public bool hasReceipt { get { return receipt != null; } }
 	}
 
 	public class ProductCollection

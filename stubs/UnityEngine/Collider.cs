@@ -68,12 +68,11 @@ namespace UnityEngine {
 		public ContactPoint[] contacts;
 
 		internal Collision(Collider self, Collider other) {
-			contacts = new[] { new ContactPoint { thisCollider = self, otherCollider = other } };
+			contacts = new[] { new ContactPoint { otherCollider = other } };
 		}
 	}
 
 	public struct ContactPoint {
-		public Collider thisCollider;
 		public Collider otherCollider;
 	}
 }

@@ -43,7 +43,6 @@ namespace UnityEngine {
 
 	public static class Debug {
 		public static void Log(object message) { SceneRunner.log.Add(message == null ? "Null" : message.ToString()); }
-		public static void LogWarning(object message) { SceneRunner.log.Add("Warning: " + message); }
 		public static void LogError(object message) { SceneRunner.log.Add("Error: " + message); }
 		public static void LogException(Exception e) { SceneRunner.log.Add(e.GetType().Name + ": " + e.Message); }
 	}
@@ -62,7 +61,6 @@ namespace UnityEngine {
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 
 	public struct Touch {
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }

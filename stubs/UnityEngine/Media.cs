@@ -68,13 +68,6 @@ namespace UnityEngine {
 		public Keyframe[] keys;
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; }
 		public int length { get { return keys.Length; } }
-		public static AnimationCurve Linear(float timeStart, float valueStart, float timeEnd, float valueEnd) {
-			float t = (valueEnd - valueStart) / (timeEnd - timeStart);
-			return new AnimationCurve(new Keyframe(timeStart, valueStart, 0, t), new Keyframe(timeEnd, valueEnd, t, 0));
-		}
-		public static AnimationCurve EaseInOut(float timeStart, float valueStart, float timeEnd, float valueEnd) {
-			return new AnimationCurve(new Keyframe(timeStart, valueStart), new Keyframe(timeEnd, valueEnd));
-		}
 		// Cubic Hermite between keys, using the keys' tangents; constant outside the keys.
 		public float Evaluate(float time) {
 			if (keys.Length == 0) return 0;

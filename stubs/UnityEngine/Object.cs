@@ -117,7 +117,6 @@ namespace UnityEngine {
 			}
 			return default(T);
 		}
-		public void SendMessage(string methodName, object value = null) { SceneRunner.sendMessage(this, methodName, value); }
 	}
 
 	public class Component : Object {
@@ -131,7 +130,6 @@ namespace UnityEngine {
 		public T GetComponentInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return gameObject.GetComponentsInChildren<T>(includeInactive); }
 		public T GetComponentInParent<T>() { return gameObject.GetComponentInParent<T>(); }
-		public void SendMessage(string methodName, object value = null) { SceneRunner.sendMessage(gameObject, methodName, value); }
 	}
 
 	public class Behaviour : Component {
