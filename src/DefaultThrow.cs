@@ -13,8 +13,15 @@ public class DefaultThrow : MirrorTransform {
     public MirrorTransform hold;
     /// <summary>Hand speed into this pose, in metres per second.</summary>
     public float speed = 3f;
-    /// <summary>Rise of a low pass above its higher end.</summary>
-    public float lowHeight = .1f;
+    /// <summary>
+    /// Rise of a low pass above its higher end. 0.3 m gives a flight of about 0.5 s: the catching hand
+    /// must be empty when the item first reaches its grip (grip and item triggers overlap 0.14 m out,
+    /// and an item refused there gets no second chance), so in a shower the feed has to stay up
+    /// until the other hand has thrown the ball it holds. A 0.1 m pass reached the grip 0.18 s
+    /// after release, nearly at its apex: only a feed thrown 0.03 s or so before the other hand's
+    /// throw was caught.
+    /// </summary>
+    public float lowHeight = .3f;
     // Kept as for the right hand; getVelocity mirrors it for the left.
     Vector3 velocity;
     Vector3 torque;

@@ -425,7 +425,7 @@ public static class MainScene
 		var low = pose<DefaultThrow>("Low", poses, -.1f, 1f, -.3f);
 		low.id = 2;
 		low.low = true;
-		low.lowHeight = .1f;
+		low.lowHeight = .3f;
 		pose<MirrorTransform>("Flats", poses, -.1f, 1.1f, -.35f).transform.localRotation = Quaternion.Euler(90, 0, 0);
 		pose<MirrorTransform>("Hold", poses, -.25f, 1f, -.3f);
 		pose<MirrorTransform>("Idle", poses, -.3f, .95f, -.25f);

@@ -100,4 +100,18 @@ public class TrickTests {
         s.run("click Spin", "wait 0.05", "click Spin", "wait 0.5");
         Assert.Equal(1, throws(Pirouette));
     }
+
+    [Fact]
+    public void aShowerIsSustained() {
+        var s = new Session();
+        s.start();
+        s.run("click Practice", "click More", "slide Height 2.5", "click Play", "wait 0.5");
+        // The low pass from the juggler's right hand, thrown 0.2 s before the left hand's next
+        // high cross, is caught by the left hand once that throw has emptied it.
+        string screen = "";
+        for (int i = 0; i < 6; i++)
+            screen += s.run("key J", "wait 0.5", "key S", "wait 0.2");
+        Assert.DoesNotContain("Catches:", screen);
+        Assert.True(throws(Shower) >= 10, "shower " + throws(Shower));
+    }
 }
