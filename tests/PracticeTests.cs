@@ -1,23 +1,13 @@
-using System.Text;
 using System.Text.RegularExpressions;
 using Xunit;
 
 public class PracticeTests {
-    /// <summary>Throws with key a, then key b, n times, wait seconds after each.</summary>
-    internal static string pairs(Session s, int n, string a, string b, double wait) {
-        var output = new StringBuilder();
-        for (int i = 0; i < n; i++) {
-            output.Append(s.run("key " + a, "wait " + wait, "key " + b, "wait " + wait)).Append('\n');
-        }
-        return output.ToString();
-    }
-
     [Fact]
     public void practiceJugglesUntilADropAndReportsTheScore() {
         var s = new Session();
         s.start();
         s.run("click Practice", "click More", "click NextItem", "slide Height 2.5", "click Play", "wait 0.5");
-        string screen = pairs(s, 8, "J", "D", 0.4) + s.run("wait 4");
+        string screen = s.cascade(16, wait: 0.4) + s.run("wait 4");
         var catches = Regex.Match(screen, "\"Catches: (\\d+)\"");
         Assert.True(catches.Success && int.Parse(catches.Groups[1].Value) >= 10, screen);
         Assert.Contains("[Restart]", screen);
@@ -29,7 +19,7 @@ public class PracticeTests {
         var s = new Session();
         s.start();
         s.run("click Practice", "click More", "slide Speed 0.5", "click Play", "wait 0.5");
-        string slow = pairs(s, 4, "J", "D", 0.66) + s.run("wait 6");
+        string slow = s.cascade(8, wait: 0.66) + s.run("wait 6");
         Assert.Matches("\"Catches: [1-9]", slow);
         Assert.DoesNotContain("reported", slow);
         // Restart with another number starts a new game with it; the throw buttons throw as J and D do.
@@ -56,7 +46,7 @@ public class PracticeTests {
         var s = new Session();
         s.start();
         s.run("click Practice", "click More", "toggle Balance", "click Play", "wait 0.5");
-        string screen = pairs(s, 2, "J", "D", 0.33) + s.run("hold W", "wait 3", "release W");
+        string screen = s.cascade(4) + s.run("hold W", "wait 3", "release W");
         Assert.Contains("sound: Oh", screen);
         Assert.Contains("sound: Fall", screen);
         Assert.Matches("\"Catches: [1-9]", screen);

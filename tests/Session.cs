@@ -30,12 +30,12 @@ public class Session {
     }
 
     /// <summary>
-    /// Throws from alternating hands, the juggler's left (J) first, every 20 frames.
+    /// Throws from alternating hands, the juggler's left (J) first, waiting after each (20 frames by default).
     /// </summary>
-    public string cascade(int throws, string left = "J", string right = "D") {
+    public string cascade(int throws, string left = "J", string right = "D", double wait = 0.33) {
         var output = new List<string>();
         for (int i = 0; i < throws; i++) {
-            output.Add(run("key " + (i % 2 == 0 ? left : right), "wait 0.33"));
+            output.Add(run("key " + (i % 2 == 0 ? left : right), "wait " + wait.ToString(System.Globalization.CultureInfo.InvariantCulture)));
         }
         return string.Join("\n", output);
     }

@@ -36,7 +36,7 @@ public class TrickTests {
         // The right hand's club goes on the chin: two clubs are juggled, an even number.
         Assert.Contains("\"Balance\"", s.run("key E", "wait 0.5"));
         s.run("click Flats");
-        string screen = PracticeTests.pairs(s, 2, "J", "D", 0.33);
+        string screen = s.cascade(4);
         Assert.Contains("\"Flats\"", screen);
         Assert.Contains("\"Cascade Skip\"", screen);
         Assert.Equal(1, throws(Balance));
