@@ -67,7 +67,7 @@ namespace UnityEngine {
 	public class Collision {
 		public ContactPoint[] contacts;
 
-		internal Collision(Collider self, Collider other) {
+		internal Collision(Collider other) {
 			contacts = new[] { new ContactPoint { otherCollider = other } };
 		}
 	}

@@ -51,8 +51,8 @@ namespace UnityEngine {
 			}
 			contacts = touching;
 			foreach (Collider[] p in enters) {
-				send(p[0], "OnCollisionEnter", new Collision(p[0], p[1]));
-				send(p[1], "OnCollisionEnter", new Collision(p[1], p[0]));
+				send(p[0], "OnCollisionEnter", new Collision(p[1]));
+				send(p[1], "OnCollisionEnter", new Collision(p[0]));
 			}
 
 			var now = new Dictionary<long, Collider[]>();
