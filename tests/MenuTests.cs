@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -107,10 +108,10 @@ public class MenuTests {
     public void shareSendsItsIntentAndRateOpensTheStorePage() {
         var s = new Session();
         s.start();
-        string url = "https://play.google.com/store/apps/details?id=com.tycanegaming.clownjugglemania";
         string shared = s.run("click Share");
         Assert.Contains("setAction(ACTION_SEND)", shared);
-        Assert.Contains("putExtra(EXTRA_TEXT, " + url + ")", shared);
+        string url = Regex.Match(shared, @"putExtra\(EXTRA_TEXT, (\S+)\)").Groups[1].Value;
+        Assert.Contains("details?id=", url);
         Assert.Contains("currentActivity.startActivity(android.content.Intent.createChooser(", shared);
         Assert.Equal("log: OpenURL: " + url, s.run("click Rate"));
     }

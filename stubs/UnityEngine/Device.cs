@@ -19,7 +19,7 @@ namespace UnityEngine {
 			get { return dataPath ?? (persistentDataPath = Path.GetFullPath("data")); }
 			set { dataPath = value; Directory.CreateDirectory(value); }
 		}
-		public static string identifier { get { return "com.tycanegaming.clownjugglemania"; } }
+		public static string identifier { get { return "com.example.game"; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static void OpenURL(string url) { SceneRunner.log.Add("OpenURL: " + url); }
 	}
