@@ -21,6 +21,7 @@ public class TouchInput : MonoBehaviour
     private float doubleThreshold;
 
     private Vector2[] drag = new Vector2[5];
+    private bool[] swiped = new bool[5];
 
     void Awake()
     {
@@ -62,14 +63,17 @@ public class TouchInput : MonoBehaviour
                 var touch = Input.GetTouch(i);
                 switch (touch.phase)
                 {
-                    case TouchPhase.Began: drag[i] = Vector2.zero; break;
+                    case TouchPhase.Began: drag[i] = Vector2.zero; swiped[i] = false; break;
                     case TouchPhase.Moved:
                         drag[i] += touch.deltaPosition;
-                        checkDrag(drag[i], touch.phase);
+                        // A swipe reported while moving ends the gesture: its release is neither a
+                        // swipe nor a tap.
+                        if (!swiped[i])
+                            swiped[i] = checkDrag(drag[i], touch.phase);
                         break;
                     case TouchPhase.Ended:
                         // A release that reached the threshold counts as a swipe, not a tap.
-                        if (checkDrag(drag[i], touch.phase))
+                        if (swiped[i] || checkDrag(drag[i], touch.phase))
                             drag[i] = Vector2.zero;
                         else
                             listener.handleInput(Input.GetTouch(i).position);
@@ -97,6 +101,8 @@ public class TouchInput : MonoBehaviour
                 listener.handleSwipe(SwipeEventType.DOUBLE);
             else if (phase == TouchPhase.Ended && touch.sqrMagnitude >= threshold)
                 listener.handleSwipe(SwipeEventType.DOWN);
+            else
+                return false;
         }
         else if (Vector2.Angle(touch, Vector2.left) < 45)
         {
@@ -133,7 +139,9 @@ public class TouchInput : MonoBehaviour
             // Mouse drag is the total offset from the press point, while touches add up per-frame
             // deltas.
             drag[0].Set(Input.mousePosition.x - mouseStart.x, Input.mousePosition.y - mouseStart.y);
-            checkDrag(drag[0], TouchPhase.Moved);
+            // A swipe reported while moving ends the drag, so the release reports nothing more.
+            if (checkDrag(drag[0], TouchPhase.Moved))
+                down = false;
         }
     }
 }

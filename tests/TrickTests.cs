@@ -99,6 +99,16 @@ public class TrickTests {
         allUp(s);
         s.run("click Spin", "wait 0.05", "click Spin", "wait 0.5");
         Assert.Equal(1, throws(Pirouette));
+        // A swipe is one spin, however long the mouse stays down after it.
+        s.run("wait 4", "click Restart", "wait 0.5");
+        allUp(s);
+        UnityEngine.Input.setMouse(true, new UnityEngine.Vector3(640, 600, 0));
+        s.run("wait 0.02");
+        UnityEngine.Input.setMouse(true, new UnityEngine.Vector3(640, 200, 0));
+        s.run("wait 1");
+        UnityEngine.Input.setMouse(false, new UnityEngine.Vector3(640, 200, 0));
+        s.run("wait 0.02");
+        Assert.Equal(1, throws(DoublePirouette));
     }
 
     [Fact]
