@@ -10,14 +10,14 @@ public class AudioFade : MonoBehaviour {
     private float time;
 
     void Awake() {
-        // delay is still zero here, so each step only waits one frame whatever value fade() later
-        // receives.
         waitDelay = new WaitForSeconds(delay);
         if (!sound) sound = GetComponent<AudioSource>();
     }
 
     public void fade(float delay) {
         this.delay = delay;
+        // Each step of the fade waits the given delay.
+        waitDelay = new WaitForSeconds(delay);
         time = 0;
         // A call during a fade restarts the curve from zero instead of starting a second
         // coroutine.

@@ -34,6 +34,13 @@ public class ChallengeTests {
         Assert.Contains("\"Level 1 - routine 1/2\"", screen);
         Assert.Contains("\"Catch 10 with three balls\"", screen);
         Assert.DoesNotContain("[Help]", screen);    // level 1 has no help in its popup
+        // A spectator's applause fades over the volume curve's second, a step each given delay.
+        var applause = Object.FindObjectOfType<AudioFade>();
+        applause.fade(0.05f);
+        s.run("wait 0.5");
+        Assert.True(applause.isFading);
+        s.run("wait 1");
+        Assert.False(applause.isFading);
 
         screen = win(s);
         Assert.Contains("\"Well done!\"", screen);
