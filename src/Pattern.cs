@@ -136,7 +136,7 @@ public class Pattern : MonoBehaviour {
             }
             nbrThrows++;
             // After 20 throws from this hand the pattern counts as completed.
-            if (nbrThrows == 20)
+            if (nbrThrows > 20)
             {
                 done();
                 return;

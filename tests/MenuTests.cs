@@ -22,8 +22,8 @@ public class MenuTests {
         Assert.DoesNotContain("[Replay]", played);
         played += "\n" + s.run("wait 8");
         Assert.Contains("Pattern = Cascade\n[Start]\n[Replay]", played);
-        // the 20th turn of a hand ends the demo before it throws: 19 throws a hand
-        Assert.Equal(38, count(played, "sound: Throw"));
+        // 20 throws a hand
+        Assert.Equal(40, count(played, "sound: Throw"));
     }
 
     [Fact]
