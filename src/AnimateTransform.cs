@@ -8,9 +8,9 @@ public class AnimateTransform : MonoBehaviour {
 	private Transform trf;
 	private WaitForSeconds waitDelay;
 
-	void Awake() {
+	void OnEnable() {
 		trf = transform;
-		// The wait is built once from delay at Awake, so later changes to delay have no effect.
+		// The wait is built from delay as the object is enabled, and the rotation starts again.
 		waitDelay = new WaitForSeconds(delay);
 		StartCoroutine(rotate());
 	}
