@@ -41,8 +41,8 @@ public class BalanceClub : MonoBehaviour {
         float radians = 0;
         if (SystemInfo.supportsAccelerometer) {
             // Asin needs an input in -1..1; calibrated readings near the extremes can fall outside
-            // it and give NaN.
-            radians = Mathf.Asin(Calibration.read());
+            // it, so they are clamped.
+            radians = Mathf.Asin(Mathf.Clamp(Calibration.read(), -1, 1));
         } else {
             if (Input.GetKey(KeyCode.W)) radians = factor * Mathf.PI;
             if (Input.GetKey(KeyCode.I)) radians = -factor * Mathf.PI;

@@ -31,7 +31,7 @@ public class ItemSelectArrows : MonoBehaviour {
             // the full count.
             if (value < objects.Length) {
                 _max = value;
-                if (currentIndex > _max) {
+                if (currentIndex >= _max) {
                     setValue(_max);
                 }
             }
@@ -48,10 +48,10 @@ public class ItemSelectArrows : MonoBehaviour {
         for (int i = 0; i < objects.Length; i++) {
             objects[i].transform.Translate(i, 0, 0, Space.World);
         }
-        setValue(0);
-        cam = GetComponentInChildren<Camera>(true).transform;
         _min = 0;
         _max = objects.Length;
+        setValue(0);
+        cam = GetComponentInChildren<Camera>(true).transform;
     }
 
     public void next() {
