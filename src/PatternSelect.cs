@@ -26,6 +26,8 @@ public class PatternSelect : MonoBehaviour {
     List<Dropdown.OptionData> options;
     GameObject currentLeftButton;
     GameObject currentRightButton;
+    Coroutine leftStop;
+    Coroutine rightStop;
     float buttonDelay;
 
     void Awake()
@@ -68,6 +70,9 @@ public class PatternSelect : MonoBehaviour {
         rightCross.SetActive(false);
         rightLow.SetActive(false);
         hand.SetActive(false);
+        swipeDown.SetActive(false);
+        swipeDownDouble.SetActive(false);
+        swipeLeft.SetActive(false);
     }
 
     GameObject getButton(Pattern.Event type, bool left)
@@ -107,8 +112,8 @@ public class PatternSelect : MonoBehaviour {
 
     public void show(Pattern.Event type, bool left, float delay)
     {
-        // The delay is shared, so a later call changes it for coroutines still waiting. A hint
-        // hidden early by a newer one is hidden again when its old coroutine finishes.
+        // The delay is shared, so a later call changes it for coroutines still waiting. A newer
+        // hint of the same hand cancels the pending hide of the one it replaces.
         buttonDelay = delay;
         if (left)
         {
@@ -116,7 +121,9 @@ public class PatternSelect : MonoBehaviour {
                 currentLeftButton.SetActive(false);
             currentLeftButton = getButton(type, left);
             currentLeftButton.SetActive(true);
-            StartCoroutine(stopButton(currentLeftButton));
+            if (leftStop != null)
+                StopCoroutine(leftStop);
+            leftStop = StartCoroutine(stopButton(currentLeftButton));
         }
         else
         {
@@ -124,7 +131,9 @@ public class PatternSelect : MonoBehaviour {
                 currentRightButton.SetActive(false);
             currentRightButton = getButton(type, left);
             currentRightButton.SetActive(true);
-            StartCoroutine(stopButton(currentRightButton));
+            if (rightStop != null)
+                StopCoroutine(rightStop);
+            rightStop = StartCoroutine(stopButton(currentRightButton));
         }
     }
 

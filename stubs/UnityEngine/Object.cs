@@ -159,6 +159,7 @@ namespace UnityEngine {
 			SceneRunner.advance(co);
 			return co;
 		}
+		public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
 		public void Invoke(string methodName, float time) {
 			SceneRunner.invokes.Add(new SceneRunner.Pending { owner = this, method = methodName, due = Time.time + time });
 		}
