@@ -8,7 +8,7 @@ public class Storage
 
     static String readFile(String fileName)
     {
-        FileStream file = File.OpenRead(fileName);
+        using FileStream file = File.OpenRead(fileName);
         String result = Util.ToString(file);
         file.Close();
 
@@ -24,7 +24,7 @@ public class Storage
     public static void save(String fileName, Object data)
     {
         BinaryFormatter formatter = new BinaryFormatter();
-        FileStream file = File.OpenWrite(fileName);
+        using FileStream file = File.OpenWrite(fileName);
         formatter.Serialize(file, data);
         file.Close();
     }
@@ -42,7 +42,7 @@ public class Storage
         if (File.Exists(versionFile))
         {
             BinaryFormatter formatter = new BinaryFormatter();
-            FileStream file = File.OpenRead(versionFile);
+            using FileStream file = File.OpenRead(versionFile);
             try
             {
                 object loadData = formatter.Deserialize(file);
@@ -59,7 +59,7 @@ public class Storage
 
         if (File.Exists(saveFile) && Version.exists(readFile(saveFile)))
         {
-            FileStream file = File.OpenRead(saveFile);
+            using FileStream file = File.OpenRead(saveFile);
             BinaryFormatter formatter = new BinaryFormatter();
             object loadData = formatter.Deserialize(file);
 

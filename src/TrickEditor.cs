@@ -378,7 +378,7 @@ public class TrickEditor : MonoBehaviour, CharacterOption.Listener {
     private void updateLine(Vector3 start, Vector3 end, float height) {
         var h = height + juggler.getAdjustedHeight();
         var totalTime = Util.getAirTime(start.y, end.y, h);
-        float t = 0, k = totalTime / (line.positionCount - 1), w = (end.z - start.z) / line.positionCount;
+        float t = 0, k = totalTime / (line.positionCount - 1), w = (end.z - start.z) / (line.positionCount - 1);
         customThrow.initPosition(false);
         customThrow.calculateThrow(new Vector2(start.x, start.y), new Vector2(end.x, end.y), h, true);
         for (var i = 0; i < line.positionCount; i++) {
@@ -862,7 +862,7 @@ public class TrickEditor : MonoBehaviour, CharacterOption.Listener {
             var filename = getThrowFilename(i);
             if (File.Exists(filename)) {
                 var formatter = new BinaryFormatter();
-                FileStream stream = File.OpenRead(filename);
+                using FileStream stream = File.OpenRead(filename);
                 var throwData = formatter.Deserialize(stream) as ThrowData_v1;
                 createThrow(throwData);
                 stream.Close();
@@ -883,7 +883,7 @@ public class TrickEditor : MonoBehaviour, CharacterOption.Listener {
             var filename = getConfigFilename(i);
             if (File.Exists(filename)) {
                 var formatter = new BinaryFormatter();
-                FileStream stream = File.OpenRead(filename);
+                using FileStream stream = File.OpenRead(filename);
                 var confData = formatter.Deserialize(stream) as ConfigData_v1;
                 createConfig(confData, i);
                 stream.Close();
