@@ -1009,7 +1009,7 @@ public class Juggler : MonoBehaviour, PopupDialog.Listener, TouchInput.Listener,
 	{
 		// Whether club balancing is allowed is read from the left hand only, and it applies to
 		// both sides.
-		if (throwObject.type != JugglerObject.Type.CLUB || !leftHand.balanceClub || isBalancingClub || doPirouette)
+		if (!isJuggling() || throwObject.type != JugglerObject.Type.CLUB || !leftHand.balanceClub || isBalancingClub || doPirouette)
 			return;
 		JuggleHand hand = left ? leftHand : rightHand;
 		if (!hand.balance()) return;
@@ -1189,6 +1189,8 @@ public class Juggler : MonoBehaviour, PopupDialog.Listener, TouchInput.Listener,
 
 	public void doCatch()
 	{
+		// Before the first throw nothing is in the air to be caught, so nothing would end the game.
+		if (pregame) return;
 		leftHand.setCatchAll(true);
 		rightHand.setCatchAll(true);
 		catchButton.SetActive(false);
@@ -1608,11 +1610,11 @@ public class Juggler : MonoBehaviour, PopupDialog.Listener, TouchInput.Listener,
 			// One last ball to catch
 			animator.SetBool(IN_AIR, false);
 			// Because && binds tighter than ||, the condition reads: more than two items with all
-			// held, or exactly two with the other hand not throwing, or one item with the
-			// challenge completed.
+			// held, or exactly two with the other hand not throwing, or one item caught with
+			// Catch pressed or the challenge completed.
 			if (numberOfObjects > 2 && holdingAll() 
 			    || (numberOfObjects == 2 && !opponentHand.isThrowing()
-			    || (numberOfObjects == 1 && isCompleted())))
+			    || (numberOfObjects == 1 && (leftHand.getCatchAll() || isCompleted()))))
 			{
 				doCatch();
 				gameOver();

@@ -39,6 +39,11 @@ public class PracticeTests {
         Assert.DoesNotContain("sound: Throw", s.run("key D", "wait 0.5"));
         Assert.Contains("sound: Throw", s.run("key J", "wait 0.2"));
         Assert.Contains("no Restart on screen", s.run("click Restart"));
+        // Catch with the one item up ends the game once it is caught.
+        Assert.Contains("\"Catches: 1\"", s.run("click Catch", "wait 2"));
+        // Q (catch all) before the first throw leaves the game going.
+        s.run("click Restart", "wait 0.5", "key Q");
+        Assert.Contains("sound: Throw", s.run("key J", "wait 0.2"));
     }
 
     [Fact]

@@ -33,6 +33,11 @@ public class TrickTests {
         var s = new Session();
         s.start();
         s.run("click Practice", "click More", "click NextItem", "click NextItem", "click Play", "wait 0.5");
+        // Once the game is over the balance button no longer balances a club, and Back leaves.
+        s.run("key J", "wait 0.3", "click Catch", "wait 3", "click BalanceLeft", "wait 0.5");
+        Assert.Equal(0, throws(Balance));
+        Assert.Contains("[Practice]", s.run("click Back"));
+        s.run("click Practice", "click Play", "wait 0.5");
         // The right hand's club goes on the chin: two clubs are juggled, an even number.
         Assert.Contains("\"Balance\"", s.run("key E", "wait 0.5"));
         s.run("click Flats");
