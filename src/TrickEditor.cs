@@ -393,7 +393,7 @@ public class TrickEditor : MonoBehaviour, CharacterOption.Listener {
 
     private void updateDropdown(Dropdown dropdown, ThrowConfig.Slot slot) {
         if (selectedConfig.customParent.ContainsKey(slot)) {
-            dropdown.value = findIndexOf(selectedConfig.customParent[slot].name);
+            dropdown.value = customThrows.IndexOf(selectedConfig.customParent[slot]) + 3;
         }
         else {
             DefaultThrow t = selectedConfig.getThrow(slot);
@@ -588,6 +588,8 @@ public class TrickEditor : MonoBehaviour, CharacterOption.Listener {
     }
 
     public void editThrow() {
+        //discard() reloads the throws from their files, so they are written before the edit
+        saveThrows();
         startEdit(customThrows[selectedThrow.value], false);
     }
 
@@ -625,9 +627,10 @@ public class TrickEditor : MonoBehaviour, CharacterOption.Listener {
         var customThrow = getCustomThrow(ct);
         throwDB.Remove(customThrow.id);
         removeThrowFromConfigs(customThrow);
+        onConfigChanged();
         DestroyImmediate(ct.gameObject);
         updateThrowList();
-        onThrowChanged(selectedThrow);
+        onConfigChanged();
         saveThrows();
     }
 
@@ -858,6 +861,7 @@ public class TrickEditor : MonoBehaviour, CharacterOption.Listener {
         updateThrowList();
         bool found = true;
         int i = 0;
+        var loaded = new List<Transform>();
         while (found) {
             var filename = getThrowFilename(i);
             if (File.Exists(filename)) {
@@ -865,13 +869,21 @@ public class TrickEditor : MonoBehaviour, CharacterOption.Listener {
                 using FileStream stream = File.OpenRead(filename);
                 var throwData = formatter.Deserialize(stream) as ThrowData_v1;
                 createThrow(throwData);
+                loaded.Add(throwDB[throwData.id]);
                 stream.Close();
             }
             else {
                 found = false;
-                return;
+                break;
             }
             i++;
+        }
+        //once throws are saved, a stored throw without a file was removed
+        foreach (var t in customThrows) {
+            if (i > 0 && !loaded.Contains(t)) {
+                throwDB.Remove(getCustomThrow(t).id);
+                DestroyImmediate(t.gameObject);
+            }
         }
         updateThrowList();
     }

@@ -81,7 +81,10 @@ public class EditorTests {
         again.run("click Back", "click Back");
         // a throw added after the restart gets an id of its own
         again.run(add);
-        Assert.Contains("Center = Nod", again.run("click RenameThrow", "type ThrowName Nod", "select Center 8", "pause"));
+        // of two throws with one name, a config keeps the one chosen
+        again.run("select Configs 0", "select Top 8", "select Configs 1", "select Configs 0");
+        Assert.Contains("Top = Nod", again.run("click RenameThrow", "type ThrowName Nod"));
+        Assert.Contains("Center = Nod", again.run("select Configs 1", "select Center 8", "pause"));
 
         var third = paid(s.dataPath);
         config = third.run("click Editor", "select Configs 1");
@@ -109,8 +112,8 @@ public class EditorTests {
         Assert.Contains("Configs = Custom", s.run("click AddConfig", "click RemoveConfig"));
         Assert.Contains("no RemoveConfig on screen", s.run("click RemoveConfig"));
 
-        // Back at the throw pose drops a new throw, and undoes a move of a saved one
-        s.run("click AddThrow", "click Back", "click RenameThrow", "type ThrowName High");    // saves the throws
+        // Back at the throw pose drops a new throw, and undoes a move of a stored one, saved or not
+        s.run("click AddThrow", "click Back");
         Assert.Contains("Throws = QuickPass", s.run("select Throws 9"));
         s.run("select Throws 0", "click EditThrow", "click ToCatch", "wait 0.1");
         Vector3 start = previewLine().GetPosition(0);
@@ -119,6 +122,10 @@ public class EditorTests {
         s.run("click Back", "click Back", "click EditThrow", "click ToCatch", "wait 0.1");
         Assert.Equal(start, previewLine().GetPosition(0));
         s.run("click Back", "click Back");
+        // a renamed throw keeps its new name after a restart
+        s.run("click RenameThrow", "type ThrowName High");
+        s = paid(s.dataPath);
+        Assert.Contains("Throws = High\n", s.run("click Editor"));
 
         // at most 20 throws
         for (int i = 0; i < 17; i++) {
@@ -126,5 +133,13 @@ public class EditorTests {
         }
         Assert.DoesNotContain("[ToCatch]", s.run("click AddThrow"));
         Assert.Contains("Throws = New Throw 16", s.run("look"));
+
+        // a removed throw leaves the slots that hold the throws after it, and its own slot goes to the default
+        s.run("select Bottom 19", "select Throws 2");
+        Assert.Contains("Bottom = New Throw 13", s.run("click RemoveThrow"));
+        s.run("select Top 21", "select Throws 18");
+        Assert.Contains("Top = Same (default)", s.run("click RemoveThrow"));
+        // a removed stored throw stays removed after a restart
+        Assert.Contains("Throws = New Throw 0", paid(s.dataPath).run("click Editor", "select Throws 2"));
     }
 }
