@@ -77,8 +77,7 @@ namespace UnityEngine {
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type) {
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var need in new[] { r.m_Type0, r.m_Type1 })
-					if (need != null && GetComponent(need) == null) AddComponent(need);
+				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			var c = (Component)Activator.CreateInstance(type, true);
 			attach(c);
 			if (c is MonoBehaviour b) SceneRunner.sync(b);
@@ -164,9 +163,7 @@ namespace UnityEngine {
 			SceneRunner.invokes.Add(new SceneRunner.Pending { owner = this, method = methodName, due = Time.time + time });
 		}
 		public void CancelInvoke() { SceneRunner.invokes.RemoveAll(p => p.owner == (object)this); }
-		public void CancelInvoke(string methodName) { SceneRunner.invokes.RemoveAll(p => p.owner == (object)this && p.method == methodName); }
 		public bool IsInvoking() { return SceneRunner.invokes.Exists(p => p.owner == (object)this); }
-		public bool IsInvoking(string methodName) { return SceneRunner.invokes.Exists(p => p.owner == (object)this && p.method == methodName); }
 	}
 
 	public class YieldInstruction { }
@@ -184,14 +181,11 @@ namespace UnityEngine {
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute {
-		public TextAreaAttribute() { }
 		public TextAreaAttribute(int minLines, int maxLines) { }
 	}
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute {
-		public Type m_Type0, m_Type1;
+		public Type m_Type0;
 		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
 	}
 }

@@ -279,7 +279,7 @@ namespace UnityEngine {
 			for (var t = src.GetType(); t != null && t != typeof(MonoBehaviour) && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(object); t = t.BaseType)
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)) {
 					if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) continue;
-					if (t.Assembly != engine && !f.IsPublic && !f.IsDefined(typeof(SerializeField), false)) continue;
+					if (t.Assembly != engine && !f.IsPublic) continue;
 					var v = copyValue(f.GetValue(src), map, depth);
 					if (v != SKIP) f.SetValue(dst, v);
 				}

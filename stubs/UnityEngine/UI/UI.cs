@@ -48,8 +48,6 @@ namespace UnityEngine.UI {
 		[Serializable]
 		public class OptionData {
 			public string text { get; set; }
-			public OptionData() { }
-			public OptionData(string text) { this.text = text; }
 		}
 		public class DropdownEvent : UnityEvent<int> { }
 		public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
