@@ -10,10 +10,8 @@ public class Grip : MonoBehaviour {
         if (!jugglerObject) return;
 
         var rb = jugglerObject.rb;
-        var vel = rb.velocity;
-        if (vel.y >= 0f) return;
+        if (rb.velocity.y >= 0f) return;
         var juggler = GameManager.getJuggler();
-        var otherT = other.gameObject.transform;
         if (!juggler.willCatch(jugglerObject, transform)) return;
         rb.isKinematic = true;
         jugglerObject.enableCollider(false);

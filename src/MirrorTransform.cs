@@ -28,8 +28,8 @@ public class MirrorTransform : MonoBehaviour {
         Quaternion invRefRotation = Quaternion.Inverse(refTrf.rotation);
         // Mirrored rotation is built in the reference frame: Y and Z Euler angles are negated,
         // then turned back to world space.
-        Quaternion testTrfToWorld = invRefRotation * trf.rotation;
-        Vector3 euler = testTrfToWorld.eulerAngles;
+        Quaternion relativeRotation = invRefRotation * trf.rotation;
+        Vector3 euler = relativeRotation.eulerAngles;
         leftRotation = refTrf.rotation * Quaternion.Euler(euler.x, -euler.y, -euler.z);
     }
 	

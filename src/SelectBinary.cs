@@ -43,8 +43,8 @@ public class SelectBinary : CharacterOption
     {
         for (int i = 0; i < choices.Length; i++)
         {
-            int j = 1 << i;
-            choices[i].SetActive((value & j) == j);
+            int bit = 1 << i;
+            choices[i].SetActive((value & bit) == bit);
         }
     }
 

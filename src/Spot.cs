@@ -5,7 +5,7 @@ public class Spot : MonoBehaviour
 {
     float time;
 
-    TrickText[] types;
+    TrickText[] trickTexts;
     Dictionary<TrickHandler.TrickType, TrickText> tricks = new Dictionary<TrickHandler.TrickType, TrickText>();
     TrickText currentTrick;
 
@@ -16,11 +16,11 @@ public class Spot : MonoBehaviour
 
     void Awake()
     {
-        types = FindObjectsOfType<TrickText>();
+        trickTexts = FindObjectsOfType<TrickText>();
 
-        foreach (TrickText type in types)
+        foreach (TrickText trickText in trickTexts)
         {
-            tricks.Add(type.type, type);
+            tricks.Add(trickText.type, trickText);
         }
 
         numberText = number.GetComponentInChildren<TextMesh>();
