@@ -397,15 +397,14 @@ public class Juggler : MonoBehaviour, PopupDialog.Listener, TouchInput.Listener,
 		rightGrip = throwObject.rightGrip;
 
 		// Update height
-		bool dynamicHeight = throwConfig && !throwConfig.hasDynamicHeight();
-		// In the shown code dynamicHeight means a config without dynamic height. In that case the
-		// slider is locked and the height comes from the config.
-		game.heightUISlider.interactable = !dynamicHeight;
+		bool fixedHeight = throwConfig && !throwConfig.hasDynamicHeight();
+		// A config without dynamic height locks the slider and takes the height from the config.
+		game.heightUISlider.interactable = !fixedHeight;
 		if (throwConfig)
 		{
-			if (dynamicHeight)
+			if (fixedHeight)
 			{
-				float baseHeight = dynamicHeight ? 0 : game.heightUISlider.value;
+				float baseHeight = fixedHeight ? 0 : game.heightUISlider.value;
 				float heightValue = throwConfig.getMaxHeight(baseHeight);
 				game.heightUISlider.value = heightValue;
 				setHeight(heightValue);
@@ -428,10 +427,10 @@ public class Juggler : MonoBehaviour, PopupDialog.Listener, TouchInput.Listener,
 		float heightValue = game.heightUISlider.value;
 		if (throwConfig)
 		{
-			bool dynamicHeight = throwConfig && !throwConfig.hasDynamicHeight();
-			float setHeight = dynamicHeight ? 0 : game.heightUISlider.value;
-			float configHeight = throwConfig.getMaxHeight(setHeight);
-			if (dynamicHeight)
+			bool fixedHeight = throwConfig && !throwConfig.hasDynamicHeight();
+			float baseHeight = fixedHeight ? 0 : game.heightUISlider.value;
+			float configHeight = throwConfig.getMaxHeight(baseHeight);
+			if (fixedHeight)
 			{
 				return configHeight;
 			}
@@ -496,7 +495,7 @@ public class Juggler : MonoBehaviour, PopupDialog.Listener, TouchInput.Listener,
 		{
 			if (!objects[i])
 			{
-				JugglerObject jo = Instantiate(throwObject) as JugglerObject;
+				JugglerObject jo = Instantiate(throwObject);
 				objects[i] = jo;
 				// cache rigidbody
 				objects[i].rb = jo.GetComponent<Rigidbody>();
@@ -1283,8 +1282,8 @@ public class Juggler : MonoBehaviour, PopupDialog.Listener, TouchInput.Listener,
 		// A double pirouette runs at half speed, so both kinds take the same time while SmoothStep
 		// maps progress 0..1 onto 720 or 360 degrees.
 		spinLerpPosition += speed * Time.deltaTime; 
-		float repeat = isDoublePirouette ? 720 : 360;
-		float currentSpinAngle = Mathf.SmoothStep(0, repeat, spinLerpPosition);
+		float totalSpinAngle = isDoublePirouette ? 720 : 360;
+		float currentSpinAngle = Mathf.SmoothStep(0, totalSpinAngle, spinLerpPosition);
 		jugglerTransform.parent.localEulerAngles = Vector3.down * currentSpinAngle;
 		// A double pirouette can stop at the halfway point, one full turn, once juggling has
 		// ended. The skip flag was taken before the step, so it only triggers on the frame that
@@ -1379,17 +1378,17 @@ public class Juggler : MonoBehaviour, PopupDialog.Listener, TouchInput.Listener,
 		float minY = float.MaxValue;
 		for (int i = 0; i < numberOfObjects; i++)
 		{
-			Rigidbody trf = objects[i].rb;
+			Rigidbody rb = objects[i].rb;
 			bool lowObject = objects[i].lastThrow && objects[i].lastThrow.low;
-			if (!trf.isKinematic && !lowObject && objects[i].shouldCatch(left))
+			if (!rb.isKinematic && !lowObject && objects[i].shouldCatch(left))
 			{
 				// Only falling items take part. The lowest centre of mass goes first, and low
 				// throws are skipped.
-				if (trf.velocity.y < 0)
+				if (rb.velocity.y < 0)
 				{
-					if (minY > trf.worldCenterOfMass.y)
+					if (minY > rb.worldCenterOfMass.y)
 					{
-						minY = trf.worldCenterOfMass.y;
+						minY = rb.worldCenterOfMass.y;
 						index = i;
 					}
 				}
