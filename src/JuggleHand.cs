@@ -99,16 +99,8 @@ public class JuggleHand : MonoBehaviour {
         return catchAll;
     }
 
-    /// <summary>
-    /// The cast picks the CustomThrow overload of initPosition when the runtime type is a
-    /// CustomThrow.
-    /// </summary>
-    private void initThrow(DefaultThrow throws) {
-        if(throws is CustomThrow) {
-            ((CustomThrow)throws).initPosition(left);
-        } else {
-            throws.initPosition(left);
-        }
+    private void initThrow(DefaultThrow defaultThrow) {
+        defaultThrow.initPosition(left);
     }
 
     /// <summary>
@@ -169,10 +161,10 @@ public class JuggleHand : MonoBehaviour {
         balanceClub.enabled = true;
         JugglerObject club = getFirstItem();
         club.catchWithLeft = left;
-        Transform leftClub = club.transform;
-        leftClub.parent = balancePivot;
-        leftClub.localPosition = Vector3.zero;
-        leftClub.localRotation = Quaternion.identity;
+        Transform clubTransform = club.transform;
+        clubTransform.parent = balancePivot;
+        clubTransform.localPosition = Vector3.zero;
+        clubTransform.localRotation = Quaternion.identity;
         // The club now sits on the balance pivot, so the hand returns to hold or idle.
         prepareForNext();
         lerpSpeed = getLerpSpeed(4f);
@@ -523,10 +515,10 @@ public class JuggleHand : MonoBehaviour {
         // height along the reference right axis.
         if ((catchAll || isEmpty()) && getNbrObjects() != grips.Length && lerpPosition == 1f && !doRelease && !isThrowing() 
             && state != State.CATCHING && state != State.CATCHING_LOW && !juggler.inPirouette()) {
-            int myY = juggler.getMinY(left);
+            int lowestIndex = juggler.getMinY(left);
             // A negative index means no item is available.
-            if(myY < 0) { return false; }
-            catchingObject = juggler.getObject(myY);
+            if(lowestIndex < 0) { return false; }
+            catchingObject = juggler.getObject(lowestIndex);
             catchingBody = catchingObject.rb;
             Rigidbody body = catchingObject.rb;
             Transform relative = GameManager.referenceTransform;
