@@ -57,7 +57,7 @@ public class ThrowConfig : MonoBehaviour
     {
         if (slotMapping[slot].id == t.id)
         {
-            setDefaultThrow(slot, 0);
+            setDefaultThrow(slot, SAME);
         }
     }
 

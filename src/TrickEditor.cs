@@ -378,16 +378,16 @@ public class TrickEditor : MonoBehaviour, CharacterOption.Listener {
     private void updateLine(Vector3 start, Vector3 end, float height) {
         var h = height + juggler.getAdjustedHeight();
         var totalTime = Util.getAirTime(start.y, end.y, h);
-        float t = 0, k = totalTime / (line.positionCount - 1), w = (end.z - start.z) / (line.positionCount - 1);
+        float t = 0, timeStep = totalTime / (line.positionCount - 1), zStep = (end.z - start.z) / (line.positionCount - 1);
         customThrow.initPosition(false);
         customThrow.calculateThrow(new Vector2(start.x, start.y), new Vector2(end.x, end.y), h, true);
         for (var i = 0; i < line.positionCount; i++) {
             var v = customThrow.getVelocity(true);
             var x = start.x + t * v.x;
             var y = start.y + t * v.y + .5f * Physics.gravity.y * t * t;
-            var z = start.z + i * w;
+            var z = start.z + i * zStep;
             line.SetPosition(i, new Vector3(x, y, z));
-            t += k;
+            t += timeStep;
         }
     }
 
@@ -399,13 +399,13 @@ public class TrickEditor : MonoBehaviour, CharacterOption.Listener {
             DefaultThrow t = selectedConfig.getThrow(slot);
             if (t) {
                 if (t == selectedConfig.throwTop) {
-                    dropdown.value = 0;
+                    dropdown.value = ThrowConfig.SAME;
                 }
                 else if (t == selectedConfig.throwCenter) {
-                    dropdown.value = 1;
+                    dropdown.value = ThrowConfig.CROSS;
                 }
                 else if (t == selectedConfig.throwBottom) {
-                    dropdown.value = 2;
+                    dropdown.value = ThrowConfig.LOW;
                 }
             }
         }
@@ -461,7 +461,7 @@ public class TrickEditor : MonoBehaviour, CharacterOption.Listener {
         selectedConfig.initTransforms(true);
         throwTop.value = 3;
         throwCenter.value = 4;
-        throwBottom.value = 2;
+        throwBottom.value = ThrowConfig.LOW;
         updateConfigList();
         throwConfig.value = throwConfig.options.Count - 1; //select the last config
         onThrowChanged(throwTop);
@@ -521,9 +521,9 @@ public class TrickEditor : MonoBehaviour, CharacterOption.Listener {
     }
 
     private void createThrow(ThrowData_v1 throwData) {
-        var newThrow = throwDB.ContainsKey(throwData.id);
+        var exists = throwDB.ContainsKey(throwData.id);
         Transform custom;
-        if (newThrow) {
+        if (exists) {
             custom = throwDB[throwData.id];
         }
         else {
@@ -536,7 +536,7 @@ public class TrickEditor : MonoBehaviour, CharacterOption.Listener {
         var catchTrf = custom.Find("Catch").GetComponent<DynamicRotation>();
         var ct = throwTrf.GetComponentInChildren<CustomThrow>();
         custom.name = throwData.name;
-        if (!newThrow) {
+        if (!exists) {
             ct.id = throwData.id;
         }
         ct.same = throwData.same;
@@ -558,7 +558,7 @@ public class TrickEditor : MonoBehaviour, CharacterOption.Listener {
         holdTrf.doUpdate();
         throwTrf.doUpdate();
         catchTrf.doUpdate();
-        if (!newThrow) {
+        if (!exists) {
             updateThrowList();
         }
     }
@@ -623,12 +623,12 @@ public class TrickEditor : MonoBehaviour, CharacterOption.Listener {
         if (throwName.gameObject.activeSelf) {
             setThrowName();
         }
-        var ct = customThrows[selectedThrow.value];
-        var customThrow = getCustomThrow(ct);
-        throwDB.Remove(customThrow.id);
-        removeThrowFromConfigs(customThrow);
+        var custom = customThrows[selectedThrow.value];
+        var ct = getCustomThrow(custom);
+        throwDB.Remove(ct.id);
+        removeThrowFromConfigs(ct);
         onConfigChanged();
-        DestroyImmediate(ct.gameObject);
+        DestroyImmediate(custom.gameObject);
         updateThrowList();
         onConfigChanged();
         saveThrows();
@@ -848,7 +848,7 @@ public class TrickEditor : MonoBehaviour, CharacterOption.Listener {
             selectedConfig.initTransforms(true);
             throwTop.value = 3;
             throwCenter.value = 4;
-            throwBottom.value = 2;
+            throwBottom.value = ThrowConfig.LOW;
             onThrowChanged(throwTop);
             onThrowChanged(throwCenter);
             onThrowChanged(throwBottom);
