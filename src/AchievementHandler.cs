@@ -127,9 +127,7 @@ public class AchievementHandler : MonoBehaviour {
     /// </summary>
     private StringBuilder sb = new StringBuilder(30);
     public string getResult(int catches) {
-        // Despite its name, this is true once any line has been written, and decides whether a
-        // newline separator goes first.
-        bool first = false;
+        bool wroteLine = false;
         sb.Length = 0;
 
         if (tricks.Length > 0) {
@@ -137,8 +135,8 @@ public class AchievementHandler : MonoBehaviour {
             for (int i = 0; i < tricks.Length; ++i) {
                 TrickHandler.TrickType type = tricks[i];
                 if (type == TrickHandler.TrickType.None) continue;
-                if (first) sb.Append('\n');
-                first = true;
+                if (wroteLine) sb.Append('\n');
+                wroteLine = true;
                 allTrick = false;
                 sb.Append(TrickHandler.getTrick(tricks[i])).Append(": ").Append(trickHandler.getThrows(type)).Append('/').Append(minimumCatches);
             }
@@ -146,15 +144,15 @@ public class AchievementHandler : MonoBehaviour {
             // instead.
             if (allTrick) {
                 forEachTrick((type, trickCatches) => {
-                    if (first) sb.Append('\n');
-                    first = true;
+                    if (wroteLine) sb.Append('\n');
+                    wroteLine = true;
                     sb.Append(TrickHandler.getTrick(type)).Append(": ").Append(trickCatches).Append('/').Append(minimumCatches);
                 });
             }
         }
         // Falls back to the total when no trick lines were written, including when no trick has
         // catches yet.
-        if (tricks.Length == 0 || !first)
+        if (tricks.Length == 0 || !wroteLine)
             sb.Append(TOTAL_CATCHES).Append(catches);
         return sb.ToString();
     }

@@ -31,12 +31,12 @@ public class TouchInput : MonoBehaviour
 
     void OnEnable()
     {
-        // Higher slider values give a shorter required swipe. With maxValue 100 and value 80, s is
-        // 70, so threshold is 4900 (a 70-pixel swipe).
-        float s = (dragSensitivity.maxValue - dragSensitivity.value) + 50;
+        // Higher slider values give a shorter required swipe. With maxValue 100 and value 80,
+        // swipeLength is 70, so threshold is 4900 (a 70-pixel swipe).
+        float swipeLength = (dragSensitivity.maxValue - dragSensitivity.value) + 50;
         // Thresholds are kept squared so they compare directly with sqrMagnitude without a square
         // root.
-        threshold = s * s;
+        threshold = swipeLength * swipeLength;
         // Eight times the squared threshold means about 2.83 times the distance, roughly 198
         // pixels in the example above.
         doubleThreshold = threshold * 8;
@@ -85,30 +85,30 @@ public class TouchInput : MonoBehaviour
 
     }
 
-    bool checkDrag(Vector2 touch, TouchPhase phase)
+    bool checkDrag(Vector2 dragVector, TouchPhase phase)
     {
-        if (touch.sqrMagnitude < threshold)
+        if (dragVector.sqrMagnitude < threshold)
             return false;
 
-        if (Vector2.Angle(touch, Vector2.up) < 45) {
+        if (Vector2.Angle(dragVector, Vector2.up) < 45) {
             listener.handleSwipe(SwipeEventType.UP);
         }
-        else if (Vector2.Angle(touch, Vector2.down) < 45)
+        else if (Vector2.Angle(dragVector, Vector2.down) < 45)
         {
             // While moving, a downward drag can only report DOUBLE. Plain DOWN waits for release,
             // so a long swipe is not reported as DOWN first.
-            if (touch.sqrMagnitude >= doubleThreshold)
+            if (dragVector.sqrMagnitude >= doubleThreshold)
                 listener.handleSwipe(SwipeEventType.DOUBLE);
-            else if (phase == TouchPhase.Ended && touch.sqrMagnitude >= threshold)
+            else if (phase == TouchPhase.Ended && dragVector.sqrMagnitude >= threshold)
                 listener.handleSwipe(SwipeEventType.DOWN);
             else
                 return false;
         }
-        else if (Vector2.Angle(touch, Vector2.left) < 45)
+        else if (Vector2.Angle(dragVector, Vector2.left) < 45)
         {
             listener.handleSwipe(SwipeEventType.LEFT);
         }
-        else if (Vector2.Angle(touch, Vector2.right) < 45)
+        else if (Vector2.Angle(dragVector, Vector2.right) < 45)
         {
             listener.handleSwipe(SwipeEventType.RIGHT);
         }
