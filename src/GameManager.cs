@@ -494,9 +494,9 @@ public class GameManager : MonoBehaviour {
             return false;
         }
 
-        int nO = GameManager.state == GameState.PRACTICE ? numberItems.getValue() : getAchievement().numberOfObjects;
-        if (nO != juggler.getNumberOfObjects()) {
-            juggler.setNumberOfObjects(nO);
+        int numberOfObjects = GameManager.state == GameState.PRACTICE ? numberItems.getValue() : getAchievement().numberOfObjects;
+        if (numberOfObjects != juggler.getNumberOfObjects()) {
+            juggler.setNumberOfObjects(numberOfObjects);
         }
         return true;
     }
@@ -684,11 +684,11 @@ public class GameManager : MonoBehaviour {
         bool balancing = isBalancing();
         currentCamera = balancing ? ballCamera : juggler.jugglingCamera;
 
-        int nO = getNumberOfObjects();
+        int numberOfObjects = getNumberOfObjects();
 
         if (isChallenge()) {
             var achievement = getAchievement();
-            nO = achievement.numberOfObjects;
+            numberOfObjects = achievement.numberOfObjects;
             this.itemSelect.min = achievement.type == JugglerObject.Type.CLUB ? 6 : 0;
 
             float height = achievement.height;
@@ -701,7 +701,7 @@ public class GameManager : MonoBehaviour {
         setTime();
 
         var item = itemSelect.getSelectedItem();
-        juggler.initGame(nO, 
+        juggler.initGame(numberOfObjects, 
             item, 
             balancing, 
             state,
