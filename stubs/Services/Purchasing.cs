@@ -72,8 +72,8 @@ namespace UnityEngine.Purchasing
 	public static class UnityPurchasing
 	{
 		static bool paid;
-		// Receipts this stand-in store issued (receipt -> product id, transaction id); only these validate.
-		internal static readonly Dictionary<string, (string product, string transaction)> issued = new Dictionary<string, (string, string)>();
+		// Receipts this stand-in store issued (receipt -> product id); only these validate.
+		internal static readonly Dictionary<string, string> issued = new Dictionary<string, string>();
 
 		/// <summary>Test-only switch: nothing in the game or host calls it. True makes the store pay.</summary>
 		public static void setPaidForTests(bool isPaid) { paid = isPaid; }
@@ -108,7 +108,7 @@ namespace UnityEngine.Purchasing
 				}
 				string id = "standin." + Guid.NewGuid().ToString("N");
 				product.receipt = "{\"Store\":\"StandIn\",\"TransactionID\":\"" + id + "\",\"Payload\":\"" + product.definition.id + "\"}";
-				issued[product.receipt] = (product.definition.id, id);
+				issued[product.receipt] = product.definition.id;
 				Debug.Log("Store: purchase of " + product.definition.id + " paid, transaction " + id);
 				listener.ProcessPurchase(new PurchaseEventArgs(product));
 			}

@@ -6,13 +6,11 @@ namespace UnityEngine.Purchasing.Security
 {
 	public interface IPurchaseReceipt
 	{
-		string transactionID { get; }
 		string productID { get; }
 	}
 
 	public class GooglePlayReceipt : IPurchaseReceipt
 	{
-		public string transactionID { get; internal set; }
 		public string productID { get; internal set; }
 	}
 
@@ -27,10 +25,10 @@ namespace UnityEngine.Purchasing.Security
 
 		public IPurchaseReceipt[] Validate(string unityIAPReceipt)
 		{
-			(string product, string transaction) r;
-			if (unityIAPReceipt == null || !UnityPurchasing.issued.TryGetValue(unityIAPReceipt, out r))
+			string product;
+			if (unityIAPReceipt == null || !UnityPurchasing.issued.TryGetValue(unityIAPReceipt, out product))
 				throw new IAPSecurityException("Invalid receipt");
-			return new IPurchaseReceipt[] { new GooglePlayReceipt { productID = r.product, transactionID = r.transaction } };
+			return new IPurchaseReceipt[] { new GooglePlayReceipt { productID = product } };
 		}
 	}
 

@@ -23,7 +23,6 @@ namespace UnityEngine {
 
 		public static T Instantiate<T>(T original) where T : Object { return (T)SceneRunner.clone(original, null, false); }
 		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)SceneRunner.clone(original, parent, true); }
-		public static void Destroy(Object obj) { SceneRunner.destroyLater(obj); }
 		public static void DestroyObject(Object obj) { SceneRunner.destroyLater(obj); }
 		public static void DestroyImmediate(Object obj) { SceneRunner.destroyNow(obj); }
 
