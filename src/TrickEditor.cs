@@ -627,6 +627,7 @@ public class TrickEditor : MonoBehaviour, CharacterOption.Listener {
         var ct = getCustomThrow(custom);
         throwDB.Remove(ct.id);
         removeThrowFromConfigs(ct);
+        //the slots go to the defaults while the list still holds the throw, then follow the shorter list
         onConfigChanged();
         DestroyImmediate(custom.gameObject);
         updateThrowList();
